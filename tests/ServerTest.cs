@@ -28,7 +28,7 @@ namespace Server.Tests
 
         protected ServerTest()
         {
-            var connection = new NpgsqlConnectionStringBuilder(Environment.GetEnvironmentVariable("SERVER_TEST_DB") ?? "Host=127.0.0.1;Port=5432;Database=server_test;Username=postgres;Password=postgres");
+            var connection = new NpgsqlConnectionStringBuilder("Host=127.0.0.1;Port=5432;Database=server_test;Username=postgres;Password=postgres");
             Settings.ConnectionString = connection.ConnectionString;
             Settings.DataFolder = Path.Combine(Folder, "Data");
             Settings.StartTimeMaintenance = Now.TimeOfDay.Add(TimeSpan.FromHours(2));

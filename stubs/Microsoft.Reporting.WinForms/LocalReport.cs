@@ -61,7 +61,7 @@ namespace Microsoft.Reporting.WinForms
             {
                 if (page == null || y < Margin)
                 {
-                    page = builder.AddPage(PageSize.A4, false);
+                    page = builder.AddPage(PageSize.A4, isPortrait: false);
                     y = page.PageSize.Height - Margin;
                 }
 

@@ -21,7 +21,7 @@ namespace DbManager.DbOperatons
         public DocumentRows Row { get; set; }
         public Items Item { get; set; }
 
-        public decimal Amount => Row.Quantity * Row.Price;
+        public decimal Amount => Math.Round(Row.Quantity * Row.Price, 2);
     }
 
     public class DbDocuments : IDbDocuments
