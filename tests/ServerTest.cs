@@ -20,7 +20,7 @@ namespace Server.Tests
     /// Each test gets a database made fresh from Schema.sql and an empty data folder, with the
     /// maintenance window away from now; RunPass starts a real ScheduledExecutionManager for one pass.
     /// </summary>
-    public abstract class ServerTest
+    public abstract class ServerTest : IDisposable
     {
         protected readonly GlobalServerProperty Settings = GlobalServerProperty.Instance();
         protected readonly string Folder = Directory.CreateTempSubdirectory("server-test").FullName;
@@ -45,6 +45,11 @@ namespace Server.Tests
 
             using (var db = new DatabaseEntities())
                 db.Database.ExecuteNonQuery("DROP SCHEMA public CASCADE; CREATE SCHEMA public;" + File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "DbManager", "Schema.sql")));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Folder, true);
         }
 
         protected string CommandsFolder => Path.Combine(Settings.DataFolder, "Commands");

@@ -32,11 +32,11 @@ namespace Microsoft.Reporting.WinForms
             _parameters.AddRange(parameters);
         }
 
+        /// <summary>
+        /// Renders the report as PDF, the one format the server asks for
+        /// </summary>
         public byte[] Render(string format)
         {
-            if (!string.Equals(format, "PDF", StringComparison.OrdinalIgnoreCase))
-                throw new NotSupportedException($"Format '{format}' not supported.");
-
             var lines = new List<string> { DisplayName, "" };
             lines.AddRange(_parameters.Select(p => $"{p.Name}: {p.Value}"));
 

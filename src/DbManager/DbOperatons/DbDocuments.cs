@@ -118,9 +118,6 @@ namespace DbManager.DbOperatons
                                 var taxable = taxableOf(vats, g.Key.VatID, total);
                                 return new StatisticsDepartmentsExtended { Department = name(departments, g.Key.DepartmentID), VatCode = g.Key.VatID.HasValue ? vats[g.Key.VatID.Value].VatCode : "", Quantity = g.Sum(s => s.Row.Quantity), Taxable = taxable, Tax = total - taxable, Total = total };
                             }).ToArray<object>();
-                    case StatisticType.SuppliersExtended:
-                        return lines.GroupBy(g => g.Item.ID).OrderBy(o => o.Key)
-                            .Select(g => new StatisticsSuppliersExtended { ItemCode = g.First().Item.ItemCode, Description = g.First().Item.Description, Quantity = g.Sum(s => s.Row.Quantity), Total = g.Sum(s => s.Amount) }).ToArray<object>();
                     case StatisticType.Vats:
                         return lines.GroupBy(g => g.Item.VatID).OrderBy(o => o.Key)
                             .Select(g =>
@@ -129,9 +126,18 @@ namespace DbManager.DbOperatons
                                 var taxable = taxableOf(vats, g.Key, total);
                                 return new StatisticsVat { VatCode = g.Key.HasValue ? vats[g.Key.Value].VatCode : "", Taxable = taxable, Tax = total - taxable, Total = total };
                             }).ToArray<object>();
+                    case StatisticType.SuppliersExtended:
                     case StatisticType.Items:
                         return lines.GroupBy(g => g.Item.ID).OrderBy(o => o.Key)
-                            .Select(g => new StatisticsItems { ItemCode = g.First().Item.ItemCode, Description = g.First().Item.Description, Quantity = g.Sum(s => s.Row.Quantity), Total = g.Sum(s => s.Amount) }).ToArray<object>();
+                            .Select(g =>
+                            {
+                                var stat = type == StatisticType.Items ? new StatisticsItems() : new StatisticsSuppliersExtended();
+                                stat.ItemCode = g.First().Item.ItemCode;
+                                stat.Description = g.First().Item.Description;
+                                stat.Quantity = g.Sum(s => s.Row.Quantity);
+                                stat.Total = g.Sum(s => s.Amount);
+                                return stat;
+                            }).ToArray<object>();
                     case StatisticType.CashBarrier:
                         var cashes = db.CashBarriers.ToDictionary(k => k.ID, v => v.CashName);
                         return lines.GroupBy(g => g.Document.CashBarrierID).OrderBy(o => o.Key)

@@ -20,12 +20,11 @@ namespace Common.Model.Statistics
         public decimal Total { get; set; }
     }
 
-    public class StatisticsSuppliersExtended
+    /// <summary>
+    /// Per item of the supplier, as StatisticsItems per item
+    /// </summary>
+    public class StatisticsSuppliersExtended : StatisticsItems
     {
-        public string ItemCode { get; set; }
-        public string Description { get; set; }
-        public decimal Quantity { get; set; }
-        public decimal Total { get; set; }
     }
 
     public class StatisticsVat

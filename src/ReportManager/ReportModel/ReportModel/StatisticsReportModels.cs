@@ -38,20 +38,11 @@ namespace ReportManager.ReportModel.ReportModel
         public decimal Total { get; }
     }
 
-    public class StatisticsSuppliersExtendedReportModel
+    public class StatisticsSuppliersExtendedReportModel : StatisticsItemsReportModel
     {
-        public StatisticsSuppliersExtendedReportModel(StatisticsSuppliersExtended stat)
+        public StatisticsSuppliersExtendedReportModel(StatisticsSuppliersExtended stat) : base(stat)
         {
-            ItemCode = stat.ItemCode;
-            Description = stat.Description;
-            Quantity = stat.Quantity;
-            Total = stat.Total;
         }
-
-        public string ItemCode { get; }
-        public string Description { get; }
-        public decimal Quantity { get; }
-        public decimal Total { get; }
     }
 
     public class StatisticsVatReportModel
