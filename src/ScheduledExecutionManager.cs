@@ -809,11 +809,11 @@ namespace Server.SF_ScheduledExecutionManager
 
                 // With a non-zero Offset the range ends at yesterday 00:00 instead of the end of
                 // today, and From is counted from today by Offset days. For a Day job on day 1 the
-                // start is counted from yesterday and reduced by the days the previous month has
-                // fewer than 31. Run on 1 Oct: To is 30 Sep, September has 30 days, so
-                // daysFromLastMonth is 1 and From is To plus Offset minus 1. Run on 1 Sep: August
-                // has 31 days, so From is To plus Offset. Without an offset the today-only range
-                // set above stays.
+                // start is counted from yesterday and moved forward by the days the previous month
+                // has fewer than 31. Run on 1 Oct with Offset -30: To is 30 Sep, September has 30
+                // days, so daysFromLastMonth is 1 and From is To plus Offset plus 1, 1 Sep. Run on
+                // 1 Sep: August has 31 days, so From is To plus Offset, 1 Aug. Without an offset
+                // the today-only range set above stays.
                 if (se.Offset.HasValue && se.Offset != 0)
                 {
                     //Up to yesterday
@@ -830,7 +830,7 @@ namespace Server.SF_ScheduledExecutionManager
                         //e2 - countDayOfMonth -> 1
                         var daysFromLastMonth = 31 - countDayOfMonth;
                         //result (e1-e2) - previous month days -> 30
-                        filter.From = filter.To.AddDays(se.Offset.Value - daysFromLastMonth);
+                        filter.From = filter.To.AddDays(se.Offset.Value + daysFromLastMonth);
                     }
                     else
                     {
