@@ -325,9 +325,7 @@ namespace Server.SF_ScheduledExecutionManager
                 // The cutoff is exactly 24 hours before now, expressed in ticks because Timestamp
                 // is compared with DateTime.Ticks. At 10:00, events stamped before 10:00 the
                 // previous day are deleted.
-                DateTime lastTick = DateTime.Now;
-                lastTick = lastTick.AddDays(-1);
-                var lastTicks = lastTick.Ticks;
+                var lastTicks = DateTime.Now.AddDays(-1).Ticks;
 
                 using (var db = new DatabaseEntities(false, 60 * 3))
                 {
