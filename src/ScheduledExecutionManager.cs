@@ -919,30 +919,30 @@ namespace Server.SF_ScheduledExecutionManager
                     switch (filter.Type)
                     {
                         case AdvancedStatisticsType.Sell:
-                            var reportItems = new List<AdvanceStatisticSellReportModel>();
+                            var sellReportItems = new List<AdvanceStatisticSellReportModel>();
                             foreach (var stat in stats)
                             {
 
-                                reportItems.Add(new AdvanceStatisticSellReportModel(stat as AdvancedStatisticsSellModel, grandTotal));
+                                sellReportItems.Add(new AdvanceStatisticSellReportModel(stat as AdvancedStatisticsSellModel, grandTotal));
                             }
-                            advancedFilterSource.Add(new ReportDataSource(Datasets.AdvanceStatisticSell.ToString(), reportItems));
+                            advancedFilterSource.Add(new ReportDataSource(Datasets.AdvanceStatisticSell.ToString(), sellReportItems));
                             return rf.GenerateReport(ReportsLayout.AdvanceStatisticSell, parameters, advancedFilterSource);
                         case AdvancedStatisticsType.Buy:
-                            var reportItems2 = new List<AdvancedStatisticBuyReportModel>();
+                            var buyReportItems = new List<AdvancedStatisticBuyReportModel>();
                             foreach (var stat in stats)
                             {
-                                reportItems2.Add(new AdvancedStatisticBuyReportModel(stat as AdvancedStatisticsBuyModel, grandTotal));
+                                buyReportItems.Add(new AdvancedStatisticBuyReportModel(stat as AdvancedStatisticsBuyModel, grandTotal));
                             }
-                            advancedFilterSource.Add(new ReportDataSource(Datasets.AdvanceStatisticBuy.ToString(), reportItems2));
+                            advancedFilterSource.Add(new ReportDataSource(Datasets.AdvanceStatisticBuy.ToString(), buyReportItems));
                             return rf.GenerateReport(ReportsLayout.AdvanceStatisticBuy, parameters, advancedFilterSource);
 
                         case AdvancedStatisticsType.Movement:
-                            var reportItems3 = new List<AdvancedStatisticMovementReportModel>();
+                            var movementReportItems = new List<AdvancedStatisticMovementReportModel>();
                             foreach (var stat in stats)
                             {
-                                reportItems3.Add(new AdvancedStatisticMovementReportModel(stat as AdvancedStatisticsMovementModel, grandTotal));
+                                movementReportItems.Add(new AdvancedStatisticMovementReportModel(stat as AdvancedStatisticsMovementModel, grandTotal));
                             }
-                            advancedFilterSource.Add(new ReportDataSource(Datasets.AdvanceStatisticMovement.ToString(), reportItems3));
+                            advancedFilterSource.Add(new ReportDataSource(Datasets.AdvanceStatisticMovement.ToString(), movementReportItems));
                             return rf.GenerateReport(ReportsLayout.AdvanceStatisticMovement, parameters, advancedFilterSource);
 
                     }
